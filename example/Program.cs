@@ -40,17 +40,19 @@ namespace Example
                 card.ConstData.DecodeParamCBB.RowCtrlEnd = numbers[6];
             }
 
+            var eliminatePotential = type.GetProperty("EliminatePotential");
             var plugin = (DecodeChip_CapabilityBase)Activator.CreateInstance(type);
-            type.GetProperty("EliminatePotential").SetValue(plugin, numbers[0]);
+            eliminatePotential.SetValue(plugin, numbers[0]);
             plugin.RepeateDecodeEn = numbers[1];
             plugin.ICSerialNumber = numbers[2];
 
-            var requests = ((ICommunication2)plugin).GetPackages<PackageRequest>();
+            var communication = (ICommunication2)plugin;
+            var requests = communication.GetPackages<PackageRequest>();
             foreach (var request in requests)
             {
                 Console.WriteLine("write tag 0x{0:X2} offset 0x{1:X3}: {2}", request.TagAddr, request.Offset, Convert.ToHexString(request.DataFour));
             }
-            foreach (var block in ((ICommunication2)plugin).GetPackages<Block>())
+            foreach (var block in communication.GetPackages<Block>())
             {
                 Console.WriteLine("block 0x{0:X7}: {1}", block.Address, Convert.ToHexString(block.Data));
             }
@@ -67,12 +69,11 @@ namespace Example
             {
                 request.DataFour.CopyTo(memory, request.Offset);
             }
-            var reader = Activator.CreateInstance(type);
+            var reader = (DecodeChip_CapabilityBase)Activator.CreateInstance(type);
             ((IConvertChipReadDataFromScanBoard)reader).AnalysisChipRelatedData(
                 new CabinetConvertHelper.RecviverCardReadParam { Address200Data = memory }, ref card);
             Console.WriteLine("read back: EliminatePotential {0}, RepeateDecodeEn {1}, ICSerialNumber {2}",
-                type.GetProperty("EliminatePotential").GetValue(reader),
-                ((DecodeChip_CapabilityBase)reader).RepeateDecodeEn, ((DecodeChip_CapabilityBase)reader).ICSerialNumber);
+                eliminatePotential.GetValue(reader), reader.RepeateDecodeEn, reader.ICSerialNumber);
             return 0;
         }
     }
