@@ -23,7 +23,7 @@ namespace DecodeChip_SM5368ND
     public class SM5368ND : DecodeChip_CapabilityBase, ICommunication2, IConvertChipReadDataFromScanBoard
     {
         /// <summary>
-        /// Default table, overwritten by UpdateCabaplity whenever EliminatePotential changes or a
+        /// Default table, overwritten by UpdateCapability whenever EliminatePotential changes or a
         /// decode table is built.
         /// </summary>
         private string ramTable = "02301230101010101010123230014508";
@@ -43,7 +43,7 @@ namespace DecodeChip_SM5368ND
                 eliminatePotential = value;
                 // The table is rebuilt before the change notification, so listeners that read it
                 // see the new level.
-                UpdateCabaplity();
+                UpdateCapability();
                 RaisePropertyChanged("EliminatePotential");
             }
         }
@@ -54,7 +54,7 @@ namespace DecodeChip_SM5368ND
         /// EliminatePotential 11 gives 10 = 1010b, so positions 7-8 become 1, 9-10 become 0, 11-12
         /// become 1 and 13-14 become 0.
         /// </summary>
-        private void UpdateCabaplity()
+        private void UpdateCapability()
         {
             // Only the low four bits are used, so levels outside 1 to 16 wrap.
             var value = eliminatePotential - 1;
@@ -141,7 +141,7 @@ namespace DecodeChip_SM5368ND
                     , receiver.ConstData.DecodeParamCBB.RowChangPointEndLabCbb
                     , receiver.ConstData.DecodeParamCBB.RowCtrlEnd);
             }
-            UpdateCabaplity();
+            UpdateCapability();
             // Mode 1 is forced every time the table is built.
             receiver.ConstData.DecodeParamCBB.TimingConfigMode = 0x01;
             // Double scan patches entry 26; other scan types patch entry 27 with the scan type
