@@ -173,8 +173,8 @@ namespace DecodeChip_SM5368ND
             decodeParamCBB.DecodeRamTableC = (char[])bufferC.Clone();
             // Base addresses are rounded up to even. Example: a 33-entry table gives 34.
             decodeParamCBB.ScanSwitchBaseAddr = (uint)((bufferC.Length % 2 == 0) ? bufferC.Length : bufferC.Length + 1);
-            var bufferB = decodeParamCBB.DecodeRamTableA == null ? 0 : decodeParamCBB.DecodeRamTableA.Length;
-            decodeParamCBB.FirstScanSwitchBaseAddr = (uint)(((bufferC.Length + bufferB) % 2 == 0) ? bufferC.Length + bufferB : bufferC.Length + bufferB + 1);
+            var lengthA = decodeParamCBB.DecodeRamTableA == null ? 0 : decodeParamCBB.DecodeRamTableA.Length;
+            decodeParamCBB.FirstScanSwitchBaseAddr = (uint)(((bufferC.Length + lengthA) % 2 == 0) ? bufferC.Length + lengthA : bufferC.Length + lengthA + 1);
             if (receiver.Scanboard02Info.SendDataDisplay != null)
             {
                 // Both addresses are stored little-endian as 16 bits; values of 65536 or more are
